@@ -43,7 +43,10 @@ namespace Traductor
 				while( sLine != null)
 				{	//si el valor se encuentra en el detalle de holiday marcamos el retorno como false
 					if(fecha==sLine)
+					{
+						objReader.Close();
 						return  false;
+					}
 					sLine=objReader.ReadLine();
 				}
 				// se cierra el fichero.

@@ -530,7 +530,7 @@ public EntToken getToken(string token, EntToken entidad){
 
 	//CuentDaltelor
 	tmp = mensaje.Substring(0, 19);
-	entidad.CuentaDaltelor = tmp;
+	entidad.CuentaWanda = tmp;
 	mensaje = mensaje.Substring(19);
 	Console.Out.WriteLine("12-Identification account: " + tmp);
 

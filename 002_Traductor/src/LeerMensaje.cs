@@ -75,6 +75,11 @@ namespace Traductor
                             entidad = iso8583.getIsoCit8583(mensaje, entidad);
                             entidadTok = iso8583.getToken(entidad.Token, entidadTok);
                             Privemex privemex = new Privemex();
+                            if (!entidadTok.CodResp.Equals("0000"))
+                            {
+                                entidadTok = privemex.GeneraFolioDevolucion(entidadTok);
+                                privemex.GuardarPrivemexDevolucion(entidadTok);
+                            }
                             privemex.GuardarSPEI_IN(entidadTok);
                             // For 0210 and 0220 the reply is cleared, so nothing is sent back to
                             // the switch after the data is stored.
@@ -287,7 +292,7 @@ namespace Traductor
             this.LimpiarLog();
             // Everything is appended to one file per day; the file is opened and closed on every
             // call, so each entry is on disk as soon as the call returns.
-            string filename = "app" + System.DateTime.Now.Year.ToString() + "-" + System.DateTime.Now.Month.ToString() + "-" + System.DateTime.Now.Day.ToString() + ".xml";
+            string filename = "app" + System.DateTime.Now.Year.ToString() + "-" + System.DateTime.Now.Month.ToString("00") + "-" + System.DateTime.Now.Day.ToString("00") + ".xml";
             StreamWriter Log;
             Log = File.AppendText(filename);
             Log.WriteLine(System.DateTime.Now.TimeOfDay + ":   ");
@@ -310,20 +315,18 @@ namespace Traductor
             {
                 if (inicio.Month.ToString().Length == 1)
                 {
-                    // The app file name is chosen from the length of yesterday's day number, not
-                    // from the length of i.
-                    if (inicio.Day.ToString().Length == 1)
+                    if (i.ToString().Length == 1)
                     {
                         filename = "app" + inicio.Year.ToString() + "-0" + inicio.Month.ToString() + "-0" + i + ".xml";
                     }
                     else
                     {
-                        filename = "app" + inicio.Year.ToString() + "-" + inicio.Month.ToString() + "-" + i + ".xml";
+                        filename = "app" + inicio.Year.ToString() + "-0" + inicio.Month.ToString() + "-" + i + ".xml";
                     }
                 }
                 else
                 {
-                    if (inicio.Day.ToString().Length == 1)
+                    if (i.ToString().Length == 1)
                     {
                         filename = "app" + inicio.Year.ToString() + "-" + inicio.Month.ToString() + "-0" + i + ".xml";
                     }

@@ -310,8 +310,8 @@ namespace Traductor
 		private void LogAplicacion(string datos)
 		{
 			string archivo;
-			// The same unpadded date pattern as the error log, with the "app" prefix.
-			archivo="app" +System.DateTime.Now.Year.ToString()+"-"+System.DateTime.Now.Month.ToString()+"-"+System.DateTime.Now.Day.ToString()+".xml";
+			// Month and day are zero-padded, as the transaction log window looks them up.
+			archivo="app" +CalcularFecha()+".xml";
 			System.IO.StreamWriter sw = System.IO.File.AppendText(archivo);
 			sw.WriteLine(System.DateTime.Now.TimeOfDay + ":" + "   ");
 			sw.WriteLine(datos);

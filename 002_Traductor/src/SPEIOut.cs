@@ -208,8 +208,8 @@ namespace Traductor
                 tokenRespuesta += CompletarCeros(entidad.Folio, 10);
                 Console.Out.WriteLine("11-ID Privemex: " + CompletarCeros(entidad.Folio, 10));
                 //Campo 12 Cuenta Daltelor
-                tokenRespuesta += (entidad.CuentaDaltelor);
-                Console.Out.WriteLine("12-Identification account: " + entidad.CuentaDaltelor);
+                tokenRespuesta += (entidad.CuentaWanda);
+                Console.Out.WriteLine("12-Identification account: " + entidad.CuentaWanda);
                 //Campo 13 ID Solicitud Daltelor
                 tokenRespuesta += CompletarCeros(entidad.IDSolicitud, 12);
                 Console.Out.WriteLine("13-Payment Order ID: " + CompletarCeros(entidad.IDSolicitud, 12));
@@ -608,8 +608,8 @@ namespace Traductor
                 tokenRespuesta += CompletarCeros(entidad.Folio, 10);
                 Console.Out.WriteLine("11-ID Privemex: " + CompletarCeros(entidad.Folio, 10));
                 //Campo 12 Cuenta Daltelor
-                tokenRespuesta += CompletarCeros(entidad.CuentaDaltelor, 19);
-                Console.Out.WriteLine("12-Identification account: " + CompletarCeros(entidad.CuentaDaltelor, 19));
+                tokenRespuesta += CompletarCeros(entidad.CuentaWanda, 19);
+                Console.Out.WriteLine("12-Identification account: " + CompletarCeros(entidad.CuentaWanda, 19));
                 //Campo 13 ID Solicitud Daltelor
                 tokenRespuesta += CompletarCeros(entidad.IDSolicitud, 12);
                 Console.Out.WriteLine("13-Payment Order ID: " + CompletarCeros(entidad.IDSolicitud, 12));
@@ -927,8 +927,8 @@ namespace Traductor
                 tokenRespuesta += "          ";
                 Console.Out.WriteLine("11-ID Privemex: " + "          ");
                 //Campo 12 Cuenta Daltelor
-                tokenRespuesta += (entidad.CuentaDaltelor);
-                Console.Out.WriteLine("12-Identification account: " + entidad.CuentaDaltelor);
+                tokenRespuesta += (entidad.CuentaWanda);
+                Console.Out.WriteLine("12-Identification account: " + entidad.CuentaWanda);
                 //Campo 13 ID Solicitud Daltelor
                 tokenRespuesta += "            ";
                 Console.Out.WriteLine("13-Payment Order ID: " + "              ");

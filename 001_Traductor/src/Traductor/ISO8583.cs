@@ -1,5 +1,6 @@
-namespace Traductor {
+namespace Traductor2 {
     using System;
+    using Traductor;
     using System.Linq;
     using System.Text;
 
@@ -381,7 +382,7 @@ namespace Traductor {
                 cadena = cadena.Substring(10);
                 Console.Out.WriteLine("11-ID Privemex: "+entidad.Folio);
                 temp = cadena.Substring(0, 19);
-                entidad.CuentaDaltelor = temp;
+                entidad.CuentaWanda = temp;
                 cadena = cadena.Substring(19);
                 Console.Out.WriteLine("12-Identification account: "+temp);
                 entidad.IdOrdenPago = cadena.Substring(0, 12);

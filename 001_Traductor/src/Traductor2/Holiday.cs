@@ -21,6 +21,7 @@ namespace Traductor2 {
                 string line = input.ReadLine();
                 while (line != null) {
                     if (dia == line) {
+                        input.Close();
                         return false;
                     }
                     line = input.ReadLine();
