@@ -28,6 +28,15 @@ namespace Traductor.Tests
         }
 
         [Fact]
+        public void Genera0800ArmaElEchoYSuRespuestaNoSeContesta()
+        {
+            string eco = leer.Genera0800();
+
+            Assert.Matches("^ISO0060000540800822000000000000004000000000000000305215800[0-9]{6}301\u0003$", eco);
+            Assert.Equal("", leer.LeerDatos(eco.Replace("0540800", "0540810"), ""));
+        }
+
+        [Fact]
         public void Orden0200EnHorarioSeGuardaYSeApruebaConElFolio()
         {
             long siguiente = Convert.ToInt64(Ayuda.Valor("select next value for SQ01_Solicitud")) + 1;
