@@ -10,7 +10,6 @@ namespace Traductor.Tests
     /// </summary>
     public class LeerMensajeTests
     {
-        private const string Eco = "ISO0060000540800822000000000000004000000000000000305100000123456301";
         private readonly LeerMensaje leer = new LeerMensaje();
 
         public LeerMensajeTests()
@@ -22,8 +21,8 @@ namespace Traductor.Tests
         public void Echo0800SeContestaCon0810YLosDemasCortosNo()
         {
             Assert.Equal("ISO006000054" + "0810" + "8220000002000000" + "0400000000000000" + "0305100000" + "123456" + "00" + "301" + "\u0003",
-                leer.LeerDatos(Eco + "\u0003", ""));
-            Assert.Equal("", leer.LeerDatos(Eco.Replace("0540800", "0540810") + "\u0003", ""));
+                leer.LeerDatos(Ayuda.Eco + "\u0003", ""));
+            Assert.Equal("", leer.LeerDatos(Ayuda.Eco.Replace("0540800", "0540810") + "\u0003", ""));
             Assert.Equal("", leer.LeerDatos("ISO0060000", ""));
         }
 

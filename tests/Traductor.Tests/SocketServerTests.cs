@@ -68,7 +68,7 @@ namespace Traductor.Tests
         {
             using (TcpClient cliente = new TcpClient("127.0.0.1", 7001))
             {
-                byte[] eco = Latin1.GetBytes("ISO0060000540800822000000000000004000000000000000305100000123456301\u0003");
+                byte[] eco = Latin1.GetBytes(Ayuda.Eco + "\u0003");
                 cliente.GetStream().Write(eco, 0, eco.Length);
 
                 Assert.Equal("ISO00600005408108220000002000000040000000000000003051000001234560" + "0301\u0003", Recibir(cliente, 2000));

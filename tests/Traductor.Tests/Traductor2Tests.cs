@@ -34,10 +34,8 @@ namespace Traductor.Tests
         [Fact]
         public void Iso8583DeLaParte001ContestaElEcho()
         {
-            string eco = "ISO0060000540800822000000000000004000000000000000305100000123456301";
-
             Assert.Equal("ISO00600005408108220000002000000040000000000000003051000001234560" + "0301",
-                new Traductor2.ISO8583().ValidaEcho(eco));
+                new Traductor2.ISO8583().ValidaEcho(Ayuda.Eco));
         }
     }
 }
