@@ -444,6 +444,7 @@ namespace Traductor
                 Log.WriteLine("Mensaje:" + System.DateTime.Now.Date.ToShortDateString() + " " + System.DateTime.Now.TimeOfDay.ToString() + " " + e.ToString());
                 Log.WriteLine("+++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++");
                 Log.Close();
+                this.entidadTok.TrackingKey = "0";
                 return this.entidadTok;
             }
             return this.entidadTok;

@@ -171,12 +171,17 @@ namespace Traductor.Tests
             try
             {
                 sinBase.DoCallBack(GuardarSinBase);
+                Assert.Contains("MySqlException", Ayuda.Leer(Ayuda.LogErr()).Substring(antes));
+
+                antes = Ayuda.Leer(Ayuda.LogErr()).Length;
+                sinBase.DoCallBack(VerificaSinBase);
+                Assert.Equal("0", sinBase.GetData("clave"));
+                Assert.Contains("VerificaSPEIIN", Ayuda.Leer(Ayuda.LogErr()).Substring(antes));
             }
             finally
             {
                 AppDomain.Unload(sinBase);
             }
-            Assert.Contains("MySqlException", Ayuda.Leer(Ayuda.LogErr()).Substring(antes));
         }
 
         // Corre en un dominio cuya configuracion apunta DBPrivemex a un puerto sin base.
@@ -186,6 +191,14 @@ namespace Traductor.Tests
             token.IDSolicitud = "1";
             token.FechaCaptura = "0305093015";
             new Privemex().GuardarPrivemex(token);
+        }
+
+        // Sin base, la verificacion no debe devolver la clave de la fila que se tomo antes.
+        private static void VerificaSinBase()
+        {
+            LeerMensaje leer = new LeerMensaje();
+            leer.EntidadTok = new ISO8583().getToken(Ayuda.Token(rastreo: "TOMADA"), new EntToken());
+            AppDomain.CurrentDomain.SetData("clave", leer.VerificaEnPrivemex("").TrackingKey);
         }
     }
 }
