@@ -11,7 +11,7 @@ namespace Traductor
       string mensaje,
         tmp = "",
         bitmap1 = "",
-        bitmap2 = "";
+        bitmap2 = "0000000000000000";
       int intlenght = 0;
 
       try
@@ -206,7 +206,7 @@ namespace Traductor
                 Console.Out.WriteLine("37-Retrieval Reference Number: " + tmp);
                 break;
               case 38:
-                intlenght = LVAR(mensaje, 2);
+                intlenght = mensaje.Substring(0, 6).Trim().Length;
 
                 if (intlenght != 0)
                 {
@@ -384,7 +384,10 @@ namespace Traductor
                 Console.Out.WriteLine("121-Authorization Indicators: " + tmp);
                 break;
               case 122:
-
+                intlenght = LVAR(mensaje, 3);
+                tmp = mensaje.Substring(0, intlenght);
+                mensaje = mensaje.Substring(intlenght);
+                Console.Out.WriteLine("122-Card Issuer Identification Code: " + tmp);
                 break;
               case 123:
                 intlenght = LVAR(mensaje, 3);
@@ -452,6 +455,7 @@ namespace Traductor
       catch (Exception e)
       {
         Console.Out.WriteLine("Error parser mensaje Daltelor: " + e);
+        throw;
       }
       return entidad;
     }
@@ -602,7 +606,7 @@ public EntToken getToken(string token, EntToken entidad){
 	
 				}catch(Exception e){
 					Console.Out.WriteLine("Error Token mensaje Daltelor: " + e.ToString());
-					
+					throw;
 				}
 				return entidad;
 			}
@@ -830,6 +834,7 @@ public EntToken getToken(string token, EntToken entidad){
       catch (Exception e)
       {
         Console.Out.WriteLine("Error validar Echo: " + e.ToString());
+        throw;
       }
 
       return aux;
@@ -840,11 +845,12 @@ public EntToken getToken(string token, EntToken entidad){
      */
     private String CalcularFecha()
     {
-      String mes = DateTime.Now.Month.ToString();
+      DateTime ahora = DateTime.Now;
+      String mes = ahora.Month.ToString();
       if (mes.Length == 1)
         mes = "0" + mes;
 
-      String dia = DateTime.Now.Day.ToString();
+      String dia = ahora.Day.ToString();
       if (dia.Length == 1)
         dia = "0" + dia;
 
@@ -857,15 +863,16 @@ public EntToken getToken(string token, EntToken entidad){
      */
     private String CalcularTiempo()
     {
-      String horas = DateTime.Now.Hour.ToString();
+      DateTime ahora = DateTime.Now;
+      String horas = ahora.Hour.ToString();
       if (horas.Length == 1)
         horas = "0" + horas;
 
-      String minutos = DateTime.Now.Minute.ToString();
+      String minutos = ahora.Minute.ToString();
       if (minutos.Length == 1)
         minutos = "0" + minutos;
 
-      String segundos = DateTime.Now.Second.ToString();
+      String segundos = ahora.Second.ToString();
       if (segundos.Length == 1)
         segundos = "0" + segundos;
 
@@ -887,7 +894,7 @@ public EntToken getToken(string token, EntToken entidad){
         aleatorio = numAleatorio.Next(100000, 999999);
 
         logon = logon.Substring(0, 48);
-        logon = logon + Fecha + "215800" + aleatorio + "301";
+        logon = logon + Fecha + CalcularTiempo() + aleatorio + "301";
         logon+="\u0003";
       }
       catch (Exception e)

@@ -49,7 +49,7 @@ namespace Traductor
                 // message header; if no "I" is found, the result is an empty string.
                 mensaje = ValidarMensaje2(mensaje);
 
-                mensaje.Replace(Environment.NewLine, string.Empty);
+                mensaje = mensaje.Replace(Environment.NewLine, string.Empty);
 
                 // Longer messages are treated as transactions and shorter ones as logon or echo,
                 // so the 150 cutoff decides which parser sees the text; anything of 10 characters
@@ -59,15 +59,15 @@ namespace Traductor
                     this.LogAplicacion("recibido:" + mensaje);
                     msgout = iso8583.ValidaLogon(mensaje);
 
-                    // The code returned by ValidaLogon selects the branch; any code other than
-                    // 0230, 0210, 0220 or 0200 produces an empty reply, but the exchange is still
-                    // logged as sent.
+                    // The code returned by ValidaLogon selects the branch; only 0200 gets a reply,
+                    // every other code an empty one, but the exchange is still logged as sent.
                     if (msgout.Equals("0230"))
                     {
                         entidad = iso8583.getIsoCit8583(mensaje, entidad);
                         entidadTok = iso8583.getToken(entidad.Token, entidadTok);
                         Privemex privemex = new Privemex();                        
                         privemex.GuardarFechasDevolucion(entidadTok);        
+                        msgout = "";
                     }
                     else
                         if (msgout.Equals("0210"))
@@ -81,8 +81,8 @@ namespace Traductor
                                 privemex.GuardarPrivemexDevolucion(entidadTok);
                             }
                             privemex.GuardarSPEI_IN(entidadTok);
-                            // For 0210 and 0220 the reply is cleared, so nothing is sent back to
-                            // the switch after the data is stored.
+                            // For 0230, 0210 and 0220 the reply is cleared, so nothing is sent back
+                            // to the switch after the data is stored.
                             msgout = "";   
                         }
                         else
@@ -170,7 +170,8 @@ namespace Traductor
                 Log.WriteLine("Mensaje:" + System.DateTime.Now.Date.ToShortDateString() + " " + System.DateTime.Now.TimeOfDay.ToString() + " " + e.ToString());
                 Log.WriteLine("+++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++");
                 Log.Close();
-                return msgout;
+                // Nothing goes back to the switch for a message that failed, not even its type.
+                return respuesta;
             }
         }
 

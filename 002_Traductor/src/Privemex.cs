@@ -44,8 +44,8 @@ namespace Traductor
 		}
 
 		/// <summary>
-		/// Errors are written to the daily err log and not rethrown, so callers cannot tell whether
-		/// the insert happened.
+		/// Errors are written to the daily err log and rethrown, so the caller knows that the
+		/// insert did not happen.
 		/// </summary>
 		public void GuardarPrivemex(EntToken entidad)
 		{
@@ -106,6 +106,7 @@ namespace Traductor
 				sw.WriteLine("Mensaje:"+System.DateTime.Now.Date.ToShortDateString()+" "+System.DateTime.Now.TimeOfDay.ToString()+" "+e.ToString());
 				sw.WriteLine("+++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++");
 				sw.Close();
+				throw;
 			}
 		}
 
@@ -234,8 +235,8 @@ namespace Traductor
 				Comando.Dispose();
 				Conexion.Close();
 				Conexion.Dispose();
-				// Resets to "0" both on success and on failure, so callers get no result that
-				// tells the two apart.
+				// Resets to "0" both on success and on failure; a failure is also rethrown, so the
+				// caller can tell the two apart.
 				entidad.TrackingKey = "0";
 			}
 			catch (Exception e)
@@ -249,6 +250,7 @@ namespace Traductor
 				sw.WriteLine("Mensaje:"+System.DateTime.Now.Date.ToShortDateString()+" "+System.DateTime.Now.TimeOfDay.ToString()+" "+e.ToString());
 				sw.WriteLine("+++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++");
 				sw.Close();
+				throw;
 			}
 		}
 
@@ -339,7 +341,7 @@ namespace Traductor
 			if (campo == null || campo.Trim().Length == 0) return DBNull.Value;
 			// Uses the invariant culture, so the period written by CalcularMonto is always read as
 			// the decimal point whatever the machine locale. A value that does not parse throws,
-			// which the saving methods catch and log without inserting.
+			// which the saving methods log without inserting and hand on to their caller.
 			return decimal.Parse(campo.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture);
 		}
 
@@ -462,6 +464,7 @@ namespace Traductor
 				sw.WriteLine("GuardarPrivemexDevolucion:"+System.DateTime.Now.Date.ToShortDateString()+" "+System.DateTime.Now.TimeOfDay.ToString()+" "+e.ToString());
 				sw.WriteLine("+++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++");
 				sw.Close();
+				throw;
 			}
 		}
 
@@ -644,6 +647,7 @@ namespace Traductor
 				sw.WriteLine("GuardarFechasDevolucion:"+System.DateTime.Now.Date.ToShortDateString()+" "+System.DateTime.Now.TimeOfDay.ToString()+" "+e.ToString());
 				sw.WriteLine("+++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++");
 				sw.Close();
+				throw;
 			}
 		}
 	}

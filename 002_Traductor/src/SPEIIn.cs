@@ -24,8 +24,8 @@ namespace Traductor
             // longer reference keeps its first 6 characters.
             var auditoria = CompletarCeros(entidad.ReferenciaNumerica,6);
             var retrival = CalcularRetrival(entidad.TrackingKey);
-            // Built before the try block, so an exception inside ArmaToken is caught there and an
-            // empty or partial token is still sent in field 63.
+            // Built before the try block, so an exception inside ArmaToken reaches the caller and no
+            // message is built.
             var token = ArmaToken(entidad);
 
             Console.WriteLine("****Funcion Genera 0200****");
@@ -124,8 +124,9 @@ namespace Traductor
                                 Console.WriteLine("41-Card Acceptor Terminal Identification: 88880099        ");
                                 break;
                             case 43:
-                                mensaje0200 += "GRUPO FINANCIERO PRIVEMEX    MEXICO    DFMX";
-                                Console.WriteLine("43-Card Acceptor Name/Location: GRUPO FINANCIERO PRIVEMEX    MEXICO\u00A0\u00A0\u00A0\u00A0DFMX");
+                                // 40 fixed: name 22, city 13, state 3, country 2.
+                                mensaje0200 += "GRUPO FINANCIERO PRIVE    MEXICO    DFMX";
+                                Console.WriteLine("43-Card Acceptor Name/Location: GRUPO FINANCIERO PRIVE    MEXICO\u00A0\u00A0\u00A0\u00A0DFMX");
                                 break;
                             case 48:
                                 mensaje0200 += "0278248452            00010100";
@@ -136,8 +137,9 @@ namespace Traductor
                                 Console.WriteLine("49-Transaction Currency Code: 484");
                                 break;
                             case 60:
-                                mensaje0200 += "016B697VALVONO+0000000";
-                                Console.WriteLine("60-Terminal Data: 016B697VALVONO+0000000");
+                                // Length 016, then the 16 characters, laid out as in SPEIOut.
+                                mensaje0200 += "016B697VALV+0000000";
+                                Console.WriteLine("60-Terminal Data: 016B697VALV+0000000");
                                 break;
                             case 61:
                                 mensaje0200 += "0190000000000000000000";
@@ -280,6 +282,7 @@ namespace Traductor
             }
             catch (Exception ex) {
                 Console.WriteLine("Error Token mensaje Wanda: " + ex);
+                throw;
             }
 
             return token;
@@ -310,38 +313,43 @@ namespace Traductor
             return binary;
         }
         /// <summary>
-        /// Reads DateTime.Now once per part, so a call spanning midnight can mix two days;
-        /// CalcularTiempo has the same issue for hours, minutes and seconds.
+        /// Reads DateTime.Now once, so month and day always belong to the same date; CalcularTiempo
+        /// does the same for hours, minutes and seconds.
         /// </summary>
         private string CalcularFecha() { //MMdd
-            var mes = (DateTime.Now.Month).ToString();
+            var ahora = DateTime.Now;
+            var mes = (ahora.Month).ToString();
             if (mes.Length == 1)
                 mes = "0" + mes;
-            var dia = (DateTime.Now.Day).ToString();
+            var dia = (ahora.Day).ToString();
             if (dia.Length == 1)
                 dia = "0" + dia;
             String fecha = mes + dia;
             return fecha;
         }
         private string CalcularTiempo() { //HHmmss
-            String hora = (DateTime.Now.Hour).ToString();
+            var ahora = DateTime.Now;
+            String hora = (ahora.Hour).ToString();
             if (hora.Length == 1)
                 hora = "0" + hora;
-            String minutos = (DateTime.Now.Minute).ToString();
+            String minutos = (ahora.Minute).ToString();
             if (minutos.Length == 1)
                 minutos = "0" + minutos;
-            String segundos = (DateTime.Now.Second).ToString();
+            String segundos = (ahora.Second).ToString();
             if (segundos.Length == 1)
                 segundos = "0" + segundos;
             String tiempo = hora + minutos + segundos;
             return tiempo;
         }
         /// <summary>
-        /// Right-pads with spaces up to the length; longer input is returned unchanged and null
+        /// Right-pads with spaces up to the length; longer input is cut to the length and null
         /// input throws.
         /// </summary>
         private string Completar(string campo, int longitud) {
             var longActual = campo.Length;
+            if (longActual > (longitud)) {
+                campo = campo.Substring(0, longitud);
+            }
             while (longActual < (longitud))
             {
                 campo += " ";
@@ -365,16 +373,16 @@ namespace Traductor
         }
         /// <summary>
         /// Turns a decimal text into cents without a separator, then left-pads with zeros.
-        /// Examples: "12.34" gives "1234", "12.5" gives "1250", "12" gives "1200"; each is then
-        /// padded to the requested length.
+        /// Examples: "12.34" gives "1234", "12.5" gives "1250", "12" gives "1200", "12.345" gives
+        /// "1234"; each is then padded to the requested length.
         /// </summary>
         public string CalcularMonto(string campo, int longitud) {
             String centavos = "00";
             int pos;
             if (campo.Contains(".")) {
                 pos = campo.IndexOf(".");
-                // Exactly two decimals; any other count takes only the last character as tenths,
-                // so "1.234" gives "140".
+                // Exactly two decimals are the cents; any other count takes the first two decimals,
+                // padded with zeros, so "1.2" gives "120" and "1.234" gives "123".
                 if (campo.Length - 3 == pos)
                 {
                     centavos = (campo.Substring(campo.Length - 2, 2));
@@ -382,7 +390,7 @@ namespace Traductor
                 }
                 else
                 {
-                    centavos = (campo.Substring(campo.Length - 1, 1)) + "0";
+                    centavos = (campo.Substring(pos + 1) + "00").Substring(0, 2);
                     campo = (campo.Substring(0, pos)) + centavos;
                 }
 

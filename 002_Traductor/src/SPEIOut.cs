@@ -264,13 +264,13 @@ namespace Traductor
         /// </summary>
         private string CalcularFecha()
         {
-            // Each call reads DateTime.Now again. The month and day come from separate reads, so a
-            // call exactly at midnight can mix two dates.
-            string mes = DateTime.Now.Month.ToString();
+            // One reading of the clock, so the month and day always belong to the same date.
+            DateTime ahora = DateTime.Now;
+            string mes = ahora.Month.ToString();
             if (mes.Length==1){
                 mes = "0" + mes;
             }
-            string dia = DateTime.Now.Day.ToString();
+            string dia = ahora.Day.ToString();
             if (dia.Length == 1){
                 dia = "0" + dia;
             }
@@ -283,17 +283,18 @@ namespace Traductor
         /// </summary>
         private string CalcularTiempo()
         {
-            string x = DateTime.Now.Hour.ToString();
+            DateTime ahora = DateTime.Now;
+            string x = ahora.Hour.ToString();
             if (x.Length == 1)
             {
                 x = "0" + x;
             }
-            string y = DateTime.Now.Minute.ToString();
+            string y = ahora.Minute.ToString();
             if (y.Length == 1)
             {
                 y = "0" + y;
             }
-            string z = DateTime.Now.Second.ToString();
+            string z = ahora.Second.ToString();
             if (z.Length == 1)
             {
                 z = "0" + z;
@@ -359,7 +360,7 @@ namespace Traductor
         /// <summary>
         /// Turns a decimal amount into whole cents without a point, then zero-pads it on the left
         /// to longitud. For example, "748500.00" gives "74850000" and, with 12, "000074850000".
-        /// "12.5" gives "1250" and "7" gives "700".
+        /// "12.5" gives "1250", "12.345" gives "1234" and "7" gives "700".
         /// </summary>
         public string CalcularMonto(string campo, int longitud) //campo{04}  (49) [$748500.00] {74850000}(12)
         {
@@ -369,8 +370,8 @@ namespace Traductor
             {
                 punto = campo.IndexOf(".");
                 // Two digits after the point are taken as cents directly. Every other case takes
-                // only the last character and adds a zero. That is right for one decimal digit,
-                // but three or more decimals keep only the last digit.
+                // the first two decimals, padded with zeros: one decimal digit gets a zero, no
+                // decimal digit gets two, and three or more keep the first two.
                 if ((campo.Length - 3) == punto)
                 {
                     ceros = campo.Substring(campo.Length - 2, 2);
@@ -378,7 +379,7 @@ namespace Traductor
                 }
                 else
                 {
-                    ceros = campo.Substring(campo.Length - 1, 1) + "0";
+                    ceros = (campo.Substring(punto + 1) + "00").Substring(0, 2);
 
                     campo = campo.Substring(0, punto) + ceros;
                 }
@@ -420,8 +421,8 @@ namespace Traductor
             entidad.Monto = CalcularMonto(entidad.Monto, 12);
             // The same numeric reference feeds both the trace number (6 wide) and the retrieval
             // reference (12 wide). CompletarCeros does not cut, so a reference longer than 6
-            // digits makes field 11 wider than 6.
-            string  stan = CompletarCeros(entidad.ReferenciaNumerica, 6);
+            // digits keeps its first 6 in field 11, as in SPEIIn.Genera0200.
+            string  stan = CompletarCeros(entidad.ReferenciaNumerica, 6).Substring(0, 6);
             string rrn = CompletarCeros(entidad.ReferenciaNumerica, 12);
             // The token and the response code are prepared before the try block. An exception
             // here, such as a null field, is not caught by this method's handler.
@@ -683,13 +684,14 @@ namespace Traductor
         /// </summary>
         private string CalcularFechaToken()
         {
-            string año = DateTime.Now.Year.ToString();
-            string mes = DateTime.Now.Month.ToString();
+            DateTime ahora = DateTime.Now;
+            string año = ahora.Year.ToString();
+            string mes = ahora.Month.ToString();
             if (mes.Length == 1)
             {
                 mes = "0" + mes;
             }
-            string dia = DateTime.Now.Day.ToString();
+            string dia = ahora.Day.ToString();
             if (dia.Length == 1)
             {
                 dia = "0" + dia;

@@ -28,13 +28,18 @@ namespace Traductor.Tests
             return largo + "& 0000200" + largo + "! QX00504 " + string.Concat(valores.Select((v, i) => v.PadRight(anchos[i]).Substring(0, anchos[i])));
         }
 
-        public static string Mensaje(string tipo, string token)
+        // Con autorizacion y fechaLocal lleva tambien los campos 38 y 13.
+        public static string Mensaje(string tipo, string token, string autorizacion = null, string fechaLocal = null)
         {
             SortedDictionary<int, string> campos = new SortedDictionary<int, string>
             {
                 { 1, "0000000000000000" }, { 3, "040000" }, { 4, "000000150075" }, { 7, "0305093015" }, { 11, "123456" },
                 { 35, "210000000000000000=0000" }, { 37, "000000012345" }, { 41, "88880099        " }, { 63, token }
             };
+            if (autorizacion != null)
+                campos.Add(38, autorizacion);
+            if (fechaLocal != null)
+                campos.Add(13, fechaLocal);
             char[] bits = new string('0', 64).ToCharArray();
             foreach (int campo in campos.Keys)
                 bits[campo - 1] = '1';

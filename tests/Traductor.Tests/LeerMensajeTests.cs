@@ -31,7 +31,7 @@ namespace Traductor.Tests
         {
             string eco = leer.Genera0800();
 
-            Assert.Matches("^ISO0060000540800822000000000000004000000000000000305215800[0-9]{6}301\u0003$", eco);
+            Assert.Matches("^ISO0060000540800822000000000000004000000000000000305" + "10[0-5][0-9][0-5][0-9]" + "[0-9]{6}301\u0003$", eco);
             Assert.Equal("", leer.LeerDatos(eco.Replace("0540800", "0540810"), ""));
         }
 
@@ -40,10 +40,10 @@ namespace Traductor.Tests
         {
             long siguiente = Convert.ToInt64(Ayuda.Valor("select next value for SQ01_Solicitud")) + 1;
 
-            string respuesta = leer.LeerDatos(Ayuda.Mensaje("0200", Ayuda.Token()), "");
+            string respuesta = leer.LeerDatos(Ayuda.Mensaje("0200", Ayuda.Token(), autorizacion: "AB12CD"), "");
 
             Assert.StartsWith("ISO0260000500210", respuesta);
-            Assert.Contains("000000012345" + "862393" + "09", respuesta);
+            Assert.Contains("000000012345" + "862393" + "09" + "88880099        ", respuesta);
             Assert.Equal(siguiente.ToString().PadLeft(12, '0'), Ayuda.CampoToken(respuesta, 313, 12));
             Assert.Equal("0000000000000123456", Ayuda.CampoToken(respuesta, 294, 19));
             Assert.Equal(1500.75m, Ayuda.Valor("select monto from tra_envio where id_solicitud = " + siguiente));
@@ -113,7 +113,7 @@ namespace Traductor.Tests
         {
             Ayuda.Recepcion("RASTREO0230");
 
-            leer.LeerDatos(Ayuda.Mensaje("0230", Ayuda.Token(rastreo: "RASTREO0230", fecha: "20260305111213")), "");
+            Assert.Equal("", leer.LeerDatos(Ayuda.Mensaje("0230", Ayuda.Token(rastreo: "RASTREO0230", fecha: "20260305111213")), ""));
             Assert.Equal("", leer.LeerDatos(Ayuda.Mensaje("0220", Ayuda.Token(rastreo: "RASTREO0230")), ""));
 
             Assert.Equal(1L, Convert.ToInt64(Ayuda.Valor("select count(*) from tra_recepcion where fh_recepcion = '2026-03-05 11:12:13'" +
@@ -159,7 +159,11 @@ namespace Traductor.Tests
 
             antes = Ayuda.Leer(Ayuda.LogErr()).Length;
             string incompleto = Ayuda.Mensaje("0200", Ayuda.Token().Substring(0, 200));
-            leer.LeerDatos(incompleto, "");
+            Assert.Equal("", leer.LeerDatos(incompleto, ""));
+            Assert.Contains("getIsoCit8583", Ayuda.Leer(Ayuda.LogErr()).Substring(antes));
+
+            antes = Ayuda.Leer(Ayuda.LogErr()).Length;
+            Assert.Equal("", leer.LeerDatos(Ayuda.Mensaje("0200", Ayuda.Token(monto: "15007A")), ""));
             Assert.Contains("GuardarPrivemex", Ayuda.Leer(Ayuda.LogErr()).Substring(antes));
             Assert.Equal(0L, Convert.ToInt64(Ayuda.Valor("select count(*) from tra_envio")));
 
@@ -171,6 +175,7 @@ namespace Traductor.Tests
             try
             {
                 sinBase.DoCallBack(GuardarSinBase);
+                Assert.Equal(3, sinBase.GetData("avisos"));
                 Assert.Contains("MySqlException", Ayuda.Leer(Ayuda.LogErr()).Substring(antes));
 
                 antes = Ayuda.Leer(Ayuda.LogErr()).Length;
@@ -184,13 +189,29 @@ namespace Traductor.Tests
             }
         }
 
-        // Corre en un dominio cuya configuracion apunta DBPrivemex a un puerto sin base.
+        // Corre en un dominio cuya configuracion apunta DBPrivemex a un puerto sin base: cada guardado
+        // que falla se lo hace saber a quien lo llama.
         private static void GuardarSinBase()
         {
-            EntToken token = new ISO8583().getToken(Ayuda.Token(), new EntToken());
+            EntToken token = new ISO8583().getToken(Ayuda.Token(codResp: "0003"), new EntToken());
             token.IDSolicitud = "1";
             token.FechaCaptura = "0305093015";
-            new Privemex().GuardarPrivemex(token);
+            Privemex privemex = new Privemex();
+            Action[] guardados = { () => privemex.GuardarPrivemex(token), () => privemex.GuardarSPEI_IN(token),
+                () => privemex.GuardarPrivemexDevolucion(token) };
+            int avisos = 0;
+            foreach (Action guardar in guardados)
+            {
+                try
+                {
+                    guardar();
+                }
+                catch (Exception)
+                {
+                    avisos++;
+                }
+            }
+            AppDomain.CurrentDomain.SetData("avisos", avisos);
         }
 
         // Sin base, la verificacion no debe devolver la clave de la fila que se tomo antes.

@@ -26,6 +26,8 @@ namespace Traductor.Tests
             string fecha = DateTime.Now.ToString("MMdd");
 
             string mensaje = new SPEIIn().Genera0200(Transferencia());
+            EntToken sinNombre = Transferencia();
+            sinNombre.NomOrdenante = null;
 
             Assert.StartsWith("ISO0260000500200B238C40128A1801A000000000000009C040000000000250050" + fecha, mensaje);
             Assert.Contains("123456" + DateTime.Now.ToString("HH"), mensaje);
@@ -36,6 +38,9 @@ namespace Traductor.Tests
             Assert.Equal("RASTREOIN01".PadRight(40), Ayuda.CampoToken(mensaje, 349, 40));
             Assert.Equal("OP" + "020000000000000000000P0009001001001012  HOSTMPG 0003800000000000000000000000000000000000000\u0003",
                 mensaje.Substring(mensaje.IndexOf("& 0000200") - 3 + 517));
+            Assert.Equal(Ayuda.CampoToken(mensaje, 0, 519), new ISO8583().getIsoCit8583(mensaje, new entMensaje()).Token);
+            Assert.Equal("000000150075", new SPEIIn().CalcularMonto("1500.754", 12));
+            Assert.Equal("", new LeerMensaje().Genera0200(sinNombre));
         }
 
         [Fact]
@@ -44,8 +49,12 @@ namespace Traductor.Tests
             string hoy = DateTime.Now.ToString("yyyyMMdd");
 
             string mensaje = new SPEIOut().Genera0220(Transferencia());
+            entMensaje leido = new ISO8583().getIsoCit8583(mensaje, new entMensaje());
 
             Assert.StartsWith("ISO0260000500220B238C4012E81801A000000000000009C040000000000250050", mensaje);
+            Assert.Equal("123456", leido.AuditNumber);
+            Assert.Equal(Ayuda.CampoToken(mensaje, 0, 519), leido.Token);
+            Assert.Equal("000000150075", new SPEIOut().CalcularMonto("1500.754", 12));
             Assert.Contains("000001234567" + "000345" + "41" + "88880099        ", mensaje);
             Assert.Equal("40036     ", Ayuda.CampoToken(mensaje, 274, 10));
             Assert.Equal("0000000000000123456" + "000000000042" + "0003" + "CUENTA INEXISTENTE  ", Ayuda.CampoToken(mensaje, 294, 55));
