@@ -82,7 +82,6 @@ namespace Traductor2 {
                             break;
                             case 13:
                                 temp = cadena.Substring(0, 4);
-                                entidad.TransDateTime = temp;
                                 cadena = cadena.Substring(4);
                                 Console.Out.WriteLine("13-Local transaction date: " + temp);
                             break;
@@ -138,7 +137,7 @@ namespace Traductor2 {
                                 Console.Out.WriteLine("37-Retrieval Reference Number: " + temp);
                             break;
                             case 38:
-                                int dato38 = LVAR(cadena, 2);
+                                int dato38 = cadena.Substring(0, 6).Trim().Length;
                                 if (dato38 != 0) {
                                     temp = cadena.Substring(0, 6);
                                     cadena = cadena.Substring(6);                                                                      
@@ -287,6 +286,10 @@ namespace Traductor2 {
                                 break;
                             case 122:
                                 caso = 122;
+                                int dato122 = LVAR(cadena, 3);
+                                temp = cadena.Substring(0, dato122);
+                                cadena = cadena.Substring(dato122);
+                                Console.Out.WriteLine("122-Card Issuer Identification Code: " + temp);
                             break;
                             case 123:
                                 int dato123 = LVAR(cadena, 3);
