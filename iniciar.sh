@@ -5,6 +5,6 @@
 set -e
 cd "$(dirname "$0")"
 bash stubs/mariadb.sh
-cd 002_Traductor/src/bin/Release/net48
+cd src/Traductor/bin/Release/net48
 [ -x Traductor ] || cp "$(readlink -f "$(command -v mono)")" Traductor
 exec ./Traductor Traductor.exe

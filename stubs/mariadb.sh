@@ -11,5 +11,5 @@ CREATE DATABASE IF NOT EXISTS privemex;
 CREATE USER IF NOT EXISTS 'traductor'@'%' IDENTIFIED BY 'traductor';
 GRANT ALL ON privemex.* TO 'traductor'@'%';
 SQL
-mysql -uroot privemex < 002_Traductor/db/privemex.sql
+mysql -uroot privemex < db/privemex.sql
 mysql -uroot privemex --delimiter='$$' < stubs/to_date.sql

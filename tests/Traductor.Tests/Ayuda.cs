@@ -14,7 +14,7 @@ namespace Traductor.Tests
         // Echo 0800 del switch, sin el caracter 0x03 final.
         public const string Eco = "ISO0060000540800822000000000000004000000000000000305100000123456301";
 
-        // Token con el formato de la parte 002 (nombres de 60); la parte 001 usa nombres de 40.
+        // Token con el formato de Traductor (nombres de 60); Traductor2 usa nombres de 40.
         public static string Token(int nombres = 60, string nomOrdenante = "PEDRO GOMEZ", string cuentaOrdenante = "002180001111111111",
             string nomBeneficiario = "CLIENTE WANDA", string cuentaBeneficiario = "036180102000000001", string monto = "150075",
             string referencia = "0000012345", string cuentaWanda = "0000000000000123456", string orden = "000000000099",

@@ -4,12 +4,12 @@ using Xunit;
 namespace Traductor.Tests
 {
     /// <summary>
-    /// Las clases propias de la parte 001, con el token de nombres de 40.
+    /// Las clases propias de Traductor2, con el token de nombres de 40.
     /// </summary>
     public class Traductor2Tests
     {
         [Fact]
-        public void Iso8583DeLaParte001LeeUn0200YArmaSu0210()
+        public void Iso8583DeTraductor2LeeUn0200YArmaSu0210()
         {
             Traductor2.ISO8583 iso = new Traductor2.ISO8583();
             string token = Ayuda.Token(nombres: 40);
@@ -33,7 +33,7 @@ namespace Traductor.Tests
         }
 
         [Fact]
-        public void Iso8583DeLaParte001ContestaElEcho()
+        public void Iso8583DeTraductor2ContestaElEcho()
         {
             Assert.Equal("ISO00600005408108220000002000000040000000000000003051000001234560" + "0301",
                 new Traductor2.ISO8583().ValidaEcho(Ayuda.Eco));
