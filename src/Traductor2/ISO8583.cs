@@ -9,10 +9,8 @@ namespace Traductor2 {
         public entMensaje getIsoCit8583(String text, entMensaje entidad) {
             String cadena = text;
             String temp = "";
-            String tempto = "";
-            String tempto2 = "";
-            String tempto3 = "";
-            int caso = 0;
+            String bitmap = "";
+            String bitmap2 = "";
             try {
                 temp = cadena.Substring(0, 3);                
                 cadena = cadena.Substring(3);
@@ -39,18 +37,16 @@ namespace Traductor2 {
                 temp = cadena.Substring(0, 16);
                 cadena = cadena.Substring(16);
                 Console.Out.WriteLine("Primary Bitmap: " + temp);
-                temp = hex2binary(temp);
-                tempto = temp;
-                Console.Out.WriteLine("Primary Bitmap: " + tempto);
-                int contador = 0;
+                bitmap = hex2binary(temp);
+                Console.Out.WriteLine("Primary Bitmap: " + bitmap);
                 for (int i = 1; i <= 64; i++) {
-                    if (tempto.Substring(0, 1).Equals("1")) {
+                    if (bitmap.Substring(0, 1).Equals("1")) {
                         switch (i) {
                             case 1:
                                 temp = cadena.Substring(0, 16);
                                 cadena = cadena.Substring(16);
                                 Console.Out.WriteLine("01-Secundary Bitmap: " + temp);
-                                tempto2 = temp;
+                                bitmap2 = temp;
                             break;
                             case 3:
                                 temp = cadena.Substring(0, 6);
@@ -86,13 +82,11 @@ namespace Traductor2 {
                                 Console.Out.WriteLine("13-Local transaction date: " + temp);
                             break;
                             case 14:
-                                caso = 14;
                                 temp = cadena.Substring(0, 4);
                                 cadena = cadena.Substring(4);
                                 Console.Out.WriteLine("14-Expiration Date: " + temp);
                             break;
                             case 16:
-                                caso = 16;
                                 temp = cadena.Substring(0, 4);
                                 cadena = cadena.Substring(4);
                                 Console.Out.WriteLine("16-Conversion Date: " + temp);
@@ -148,7 +142,6 @@ namespace Traductor2 {
                                 Console.Out.WriteLine("38-Authorization Identification Response: " + temp);
                             break;
                             case 39:
-                                caso = 39;
                                 temp = cadena.Substring(0, 2);
                                 cadena = cadena.Substring(2);
                                 Console.Out.WriteLine("39-Response Code: " + temp);
@@ -170,21 +163,20 @@ namespace Traductor2 {
                                 Console.Out.WriteLine("43-Card Acceptor Name/Location: " + temp);
                             break;
                             case 44:
-                                caso = 44;
-                                int dato45 = LVAR(cadena, 2);
-                                temp = cadena.Substring(0, dato45);
-                                if (dato45 != 0) {
-                                    cadena = cadena.Substring(dato45);                                                                      
+                                int dato44 = LVAR(cadena, 2);
+                                temp = cadena.Substring(0, dato44);
+                                if (dato44 != 0) {
+                                    cadena = cadena.Substring(dato44);                                                                      
                                 } else {                                    
                                     cadena = cadena.Substring(2);
                                 }
                                 Console.Out.WriteLine("44-Additional Response Data: " + temp);
                             break;
                             case 45:
-                                int dato46 = TRACK1(cadena, 9);
-                                temp = cadena.Substring(0, dato46);
-                                if (dato46 != 0) {
-                                    cadena = cadena.Substring(dato46);                                                                     
+                                int dato45 = TRACK1(cadena, 9);
+                                temp = cadena.Substring(0, dato45);
+                                if (dato45 != 0) {
+                                    cadena = cadena.Substring(dato45);                                                                     
                                 } else {                                    
                                     cadena = cadena.Substring(9);
                                 }
@@ -212,7 +204,6 @@ namespace Traductor2 {
                                 Console.Out.WriteLine("54-Additional Amounts: " + temp);
                             break;
                             case 59:
-                                caso = 59;
                                 int dato59 = LVAR(cadena, 3);
                                 temp = cadena.Substring(0, dato59);
                                 cadena = cadena.Substring(dato59);
@@ -239,18 +230,16 @@ namespace Traductor2 {
                             break;
                         }
                     }
-                    tempto = tempto.Substring(1);
+                    bitmap = bitmap.Substring(1);
                 }
 
-                Console.Out.WriteLine("01-Secundary Bitmap: " + tempto2);
-                temp = hex2binary2(tempto2);
-                tempto = temp;
-                Console.Out.WriteLine("01-Secundary Bitmap: " + tempto);
+                Console.Out.WriteLine("01-Secundary Bitmap: " + bitmap2);
+                bitmap = hex2binary2(bitmap2);
+                Console.Out.WriteLine("01-Secundary Bitmap: " + bitmap);
                  for (int i = 65; i <= 128; i++) {
-                    if (tempto.Substring(0, 1).Equals("1")) {
+                    if (bitmap.Substring(0, 1).Equals("1")) {
                         switch (i) {
                             case 70:
-                                caso = 70;
                                 temp = cadena.Substring(0, 3);
                                 cadena = cadena.Substring(3);
                                 Console.Out.WriteLine("70-Network Management Information Code: " + temp);
@@ -267,9 +256,9 @@ namespace Traductor2 {
                                 Console.Out.WriteLine("100-Receiving Institution Identification Code: " + temp);                            
                             break;
                             case 102:
-                                int dato106 = LVAR(cadena, 2);
-                                temp = cadena.Substring(0, dato106);
-                                cadena = cadena.Substring(dato106);
+                                int dato102 = LVAR(cadena, 2);
+                                temp = cadena.Substring(0, dato102);
+                                cadena = cadena.Substring(dato102);
                                 Console.Out.WriteLine("102-Account Identification: " + temp);
                             break;
                             case 120:
@@ -285,7 +274,6 @@ namespace Traductor2 {
                                 Console.Out.WriteLine("121-Authorization Indicators: " + temp);
                                 break;
                             case 122:
-                                caso = 122;
                                 int dato122 = LVAR(cadena, 3);
                                 temp = cadena.Substring(0, dato122);
                                 cadena = cadena.Substring(dato122);
@@ -333,7 +321,7 @@ namespace Traductor2 {
                                 break;
                         }
                     }
-                    tempto = tempto.Substring(1);
+                    bitmap = bitmap.Substring(1);
                 }
             } catch (Exception e) {
                 Console.Out.WriteLine("Error parser mensaje Daltelor: " + e);
@@ -371,10 +359,10 @@ namespace Traductor2 {
                 entidad.Monto = cadena.Substring(0, 20);
                 cadena = cadena.Substring(20);
                 Console.Out.WriteLine("07-operation amount: "+entidad.Monto);
-                String temp5678 = cadena.Substring(0, 10);
-                entidad.ReferenciaNumerica =  ValidarReferencia(temp5678);
+                String referencia = cadena.Substring(0, 10);
+                entidad.ReferenciaNumerica =  ValidarReferencia(referencia);
                 cadena = cadena.Substring(10);
-                Console.Out.WriteLine("08-Numeric Reference: "+temp5678);
+                Console.Out.WriteLine("08-Numeric Reference: "+referencia);
                 temp = cadena.Substring(0, 10);
                 cadena = cadena.Substring(10);
                 Console.Out.WriteLine("09-Id Institution ORD: "+temp);
@@ -455,16 +443,14 @@ namespace Traductor2 {
         }
         
         private String hex2binary2(String hex2) {
-            String hex2bin = hex2;
-            String bin = "";
-            for (int i = 0; i < hex2bin.Length; i = i + 2) {
-                String hex = hex2bin.Substring(i, 2);
-                Byte bbcd = Convert.ToByte(hex, 16);
-                String bb = "";
-                bb = String.Format("{0:D8}", int.Parse(Convert.ToString(bbcd, 2)));
-                bin = bin + bb;
+            String binario = "";
+            for (int i = 0; i < hex2.Length; i = i + 2) {
+                String par = hex2.Substring(i, 2);
+                Byte valor = Convert.ToByte(par, 16);
+                String bits = String.Format("{0:D8}", int.Parse(Convert.ToString(valor, 2)));
+                binario = binario + bits;
             }
-            return bin;
+            return binario;
         }
        
         private int LVAR(String campo, int dato) {
@@ -528,54 +514,54 @@ namespace Traductor2 {
                 
         public String ValidaEcho(String text) {
             String cadena = text;
-            String temp1 = "";
-            String temp2 = "";
+            String bitmap = "";
+            String aux = "";
             try {
-                String temp;
-                String temp3 ;
+                String header;
+                String resto;
                 if (text.Length == 71) {
-                    temp = cadena.Substring(0, 13);
+                    header = cadena.Substring(0, 13);
                     cadena = cadena.Substring(13);
                     cadena = cadena.Substring(4);
-                    temp1 = hex2binary(cadena.Substring(0, 16));
+                    bitmap = hex2binary(cadena.Substring(0, 16));
                     cadena = cadena.Substring(16);
-                    temp2 = temp1.Substring(0, 38) + "1";
-                    temp1 = temp2 + temp1.Substring(39, 25);
-                    temp1 = Bin2Hex(temp1);
-                    temp2 = temp + "0810" + temp1;
-                    temp3 = "";
+                    aux = bitmap.Substring(0, 38) + "1";
+                    bitmap = aux + bitmap.Substring(39, 25);
+                    bitmap = Bin2Hex(bitmap);
+                    aux = header + "0810" + bitmap;
+                    resto = "";
                     if (text.Length == 68) {
-                        temp3 = cadena.Substring(cadena.Length - 4);
+                        resto = cadena.Substring(cadena.Length - 4);
                         cadena = cadena.Substring(0, cadena.Length - 4);
                     } else {
-                        temp3 = cadena.Substring(cadena.Length - 4);
+                        resto = cadena.Substring(cadena.Length - 4);
                          cadena = cadena.Substring(0, cadena.Length - 4);
                     }
-                    temp2 = temp2 + cadena + "00" + temp3;
+                    aux = aux + cadena + "00" + resto;
                 } else {
-                    temp = cadena.Substring(0, 12);
+                    header = cadena.Substring(0, 12);
                     cadena = cadena.Substring(12);
                     cadena = cadena.Substring(4);
-                    temp1 = hex2binary(cadena.Substring(0, 16));
+                    bitmap = hex2binary(cadena.Substring(0, 16));
                     cadena = cadena.Substring(16);
-                    temp2 = temp1.Substring(0, 38) + "1";
-                    temp1 = temp2 + temp1.Substring(39, 25);
-                    temp1 = Bin2Hex(temp1);
-                    temp2 = temp + "0810" + temp1;
-                    temp3 = "";
+                    aux = bitmap.Substring(0, 38) + "1";
+                    bitmap = aux + bitmap.Substring(39, 25);
+                    bitmap = Bin2Hex(bitmap);
+                    aux = header + "0810" + bitmap;
+                    resto = "";
                     if (text.Length == 68) {
-                        temp3 = cadena.Substring(cadena.Length - 4);
+                        resto = cadena.Substring(cadena.Length - 4);
                         cadena = cadena.Substring(0, cadena.Length - 4);
                     } else {
-                        temp3 = cadena.Substring(cadena.Length - 3);
+                        resto = cadena.Substring(cadena.Length - 3);
                         cadena = cadena.Substring(0, cadena.Length - 3);
                     }
-                    temp2 = temp2 + cadena + "00" + temp3;
+                    aux = aux + cadena + "00" + resto;
                 }
             } catch (Exception e) {
                 Console.Out.WriteLine("Error validar Echo: " + e);
             }
-            return temp2;
+            return aux;
         }
 
         private String CalcularFecha() {
@@ -610,7 +596,6 @@ namespace Traductor2 {
         public String Genera0210(String text, entMensaje entidad) {
             String cadena = text;
             String mensaje = "";
-            int caso = 0;
             string fecha = CalcularFecha();
             string tiempo = CalcularTiempo();
             String temp = "";
