@@ -336,8 +336,7 @@ namespace Traductor
           bitmap1 = bitmap1.Substring(1);
         }
         Console.Out.WriteLine("01-Secundary Bitmap: " + bitmap2);
-        tmp = hex2binary2(bitmap2);
-        bitmap2 = tmp;
+        bitmap2 = hex2binary2(bitmap2);
         Console.Out.WriteLine("01-Secundary Bitmap: " + bitmap2);
 
         for (int i = 65; i <= 128; i++)
@@ -641,20 +640,18 @@ public EntToken getToken(string token, EntToken entidad){
 
     private string hex2binary2(string hex2)
     {
-      String binary = hex2;
+      String binario = "";
 
-      String result = "";
-
-      for (int i = 0; i < binary.Length; i += 2)
+      for (int i = 0; i < hex2.Length; i += 2)
       {
-        String eightBits = binary.Substring(i, 2);
+        String par = hex2.Substring(i, 2);
 
-        byte cacheValue = Convert.ToByte(eightBits, 16);
-        String cString = String.Format("{0:D8}", (int.Parse(Convert.ToString(cacheValue, 2))));
-        result = result + cString;
+        byte valor = Convert.ToByte(par, 16);
+        String bits = String.Format("{0:D8}", int.Parse(Convert.ToString(valor, 2)));
+        binario = binario + bits;
       }
 
-      return result;
+      return binario;
     }
 
     private int LVAR(String campo, int dato)
@@ -744,7 +741,7 @@ public EntToken getToken(string token, EntToken entidad){
           mensaje = "0";
         }
       }
-      catch (Exception e)
+      catch (Exception)
       {
         mensaje = "0";
       }
@@ -758,77 +755,77 @@ public EntToken getToken(string token, EntToken entidad){
     {
       text = text.Trim();
       String mensaje = text;
-      String Secundary_Bitmap = "";
+      String bitmap = "";
       String aux = "";
       try
       {
-        String Header;
+        String header;
         if (text.Length == 71)
         {
-          Header = mensaje.Substring(0, 12);
+          header = mensaje.Substring(0, 12);
           mensaje = mensaje.Substring(12);
 
           mensaje = mensaje.Substring(4);
 
-          Secundary_Bitmap = hex2binary(mensaje.Substring(0, 16));
+          bitmap = hex2binary(mensaje.Substring(0, 16));
           mensaje = mensaje.Substring(16);
 
-          aux = Secundary_Bitmap.Substring(0, 38) + "1";
-          Secundary_Bitmap = aux + Secundary_Bitmap.Substring(39, (64 - 39));
-          Secundary_Bitmap = Bin2Hex(Secundary_Bitmap);
-          aux = Header + "0810" + Secundary_Bitmap;
-          string string_39;
+          aux = bitmap.Substring(0, 38) + "1";
+          bitmap = aux + bitmap.Substring(39, (64 - 39));
+          bitmap = Bin2Hex(bitmap);
+          aux = header + "0810" + bitmap;
+          string resto;
           if (text.Length == 67)
           {
-            string_39 = mensaje.Substring(mensaje.Length - 5);
+            resto = mensaje.Substring(mensaje.Length - 5);
             mensaje = mensaje.Substring(0, (mensaje.Length - 5));
 
           }
           else if (text.Length == 68)
           {
-            string_39 = mensaje.Substring(mensaje.Length - 5);
+            resto = mensaje.Substring(mensaje.Length - 5);
             mensaje = mensaje.Substring(0, (mensaje.Length - 5));
           }
           else
           {
-            string_39 = mensaje.Substring(mensaje.Length - 6);
+            resto = mensaje.Substring(mensaje.Length - 6);
             mensaje = mensaje.Substring(0, (mensaje.Length - 6));
           }
-          aux = aux + mensaje + "00" + string_39;
+          aux = aux + mensaje + "00" + resto;
         }
         else
         {
 
-          Header = mensaje.Substring(0, 12);
+          header = mensaje.Substring(0, 12);
           mensaje = mensaje.Substring(12);
 
           mensaje = mensaje.Substring(4);
 
-          Secundary_Bitmap = hex2binary(mensaje.Substring(0, 16));
+          bitmap = hex2binary(mensaje.Substring(0, 16));
           mensaje = mensaje.Substring(16);
 
-          aux = Secundary_Bitmap.Substring(0, 38) + "1";
-          Secundary_Bitmap = aux + Secundary_Bitmap.Substring(39, (64 - 39));
-          Secundary_Bitmap = Bin2Hex(Secundary_Bitmap);
-          aux = Header + "0810" + Secundary_Bitmap;
-          string string_39;
+          aux = bitmap.Substring(0, 38) + "1";
+          bitmap = aux + bitmap.Substring(39, (64 - 39));
+          bitmap = Bin2Hex(bitmap);
+          aux = header + "0810" + bitmap;
+          string resto;
           if (text.Length == 67)
           {
-            string_39 = mensaje.Substring(mensaje.Length - 3);
+            resto = mensaje.Substring(mensaje.Length - 3);
             mensaje = mensaje.Substring(0, mensaje.Length - 3);
 
           }
           else if (text.Length == 68)
           {
-            string_39 = mensaje.Substring(mensaje.Length - 5);
+            resto = mensaje.Substring(mensaje.Length - 5);
             mensaje = mensaje.Substring(0, mensaje.Length - 5);
           }
           else
           {
-            string_39 = mensaje.Substring(mensaje.Length - 5);
+            resto = mensaje.Substring(mensaje.Length - 5);
             mensaje = mensaje.Substring(0, mensaje.Length - 5);
           }
-          aux = aux + mensaje + "00" + string_39 + "\u0003";
+          aux = aux + mensaje + "00" + resto + "\u0003";
         }
       }
       catch (Exception e)
