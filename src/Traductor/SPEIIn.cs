@@ -300,17 +300,16 @@ namespace Traductor
         /// Requires an even-length hex string; an odd length throws in Substring.
         /// </summary>
         private string hex2binary2(string hex2) {
-            string value = hex2;
-            string binary = String.Empty;
-            for (int i = 0; i < value.Length; i += 2) {
-                string hexChar = value.Substring(i, 2);
-                byte b = Convert.ToByte(hexChar, 16);
+            string binario = String.Empty;
+            for (int i = 0; i < hex2.Length; i += 2) {
+                string par = hex2.Substring(i, 2);
+                byte valor = Convert.ToByte(par, 16);
                 // The binary text is parsed as a decimal number only to zero-pad it to 8 digits;
                 // "101" becomes "00000101".
-                string binChar = string.Format("{0:D8}", int.Parse(Convert.ToString(b, 2)));
-                binary += binChar;
+                string bits = string.Format("{0:D8}", int.Parse(Convert.ToString(valor, 2)));
+                binario += bits;
             }
-            return binary;
+            return binario;
         }
         /// <summary>
         /// Reads DateTime.Now once, so month and day always belong to the same date; CalcularTiempo

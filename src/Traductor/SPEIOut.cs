@@ -37,18 +37,18 @@ namespace Traductor
                 // below can consume one character per field.
                 bitmap = hex2binary2(bitmap); //convierte el Hexadecimal a Binario
                 Console.Out.WriteLine("Primary extended Bitmap: " + bitmap);
-                // Field a is written only when the bit a is set. After each pass the first
+                // Field campo is written only when the bit campo is set. After each pass the first
                 // character of bitmap is cut off, so at every step the first character holds bit
-                // a. The field values are appended in ascending order, because the receiver reads
+                // campo. The field values are appended in ascending order, because the receiver reads
                 // them back positionally in bitmap order.
-                for (int a = 1; a <= 64; a++) //elementos mensajes
+                for (int campo = 1; campo <= 64; campo++) //elementos mensajes
                 {
                     if (bitmap.Substring(0, 1).Equals("1"))
                     {
                         // A set bit with no case here writes nothing, and a case whose bit is
                         // clear is never reached. Changing the bitmap constant therefore changes
                         // which of these cases take effect, and the two must be kept in step.
-                        switch (a)
+                        switch (campo)
                         {
                             case 1:
                                 respuesta += "000000000000009C";
@@ -284,22 +284,22 @@ namespace Traductor
         private string CalcularTiempo()
         {
             DateTime ahora = DateTime.Now;
-            string x = ahora.Hour.ToString();
-            if (x.Length == 1)
+            string hora = ahora.Hour.ToString();
+            if (hora.Length == 1)
             {
-                x = "0" + x;
+                hora = "0" + hora;
             }
-            string y = ahora.Minute.ToString();
-            if (y.Length == 1)
+            string minutos = ahora.Minute.ToString();
+            if (minutos.Length == 1)
             {
-                y = "0" + y;
+                minutos = "0" + minutos;
             }
-            string z = ahora.Second.ToString();
-            if (z.Length == 1)
+            string segundos = ahora.Second.ToString();
+            if (segundos.Length == 1)
             {
-                z = "0" + z;
+                segundos = "0" + segundos;
             }
-            return (x+y+z);
+            return (hora+minutos+segundos);
         }
         /// <summary>
         /// Converts a hex string to binary text, eight characters per hex pair. For example, "B2"
@@ -308,19 +308,18 @@ namespace Traductor
         /// </summary>
         private string hex2binary2(string hex2)
         {
-            string mensaje = hex2;
-            string primer = "";
-            for (int i = 0; i < mensaje.Length; i = i + 2)
+            string binario = "";
+            for (int i = 0; i < hex2.Length; i = i + 2)
             {
-                string sg = mensaje.Substring(i, 2);
-                byte n = Convert.ToByte(sg, 16);
-                // Convert.ToString(n, 2) drops leading zeros, for example 5 gives "101". Parsing
+                string par = hex2.Substring(i, 2);
+                byte valor = Convert.ToByte(par, 16);
+                // Convert.ToString(valor, 2) drops leading zeros, for example 5 gives "101". Parsing
                 // that as an int and formatting it with D8 restores them as "00000101". The
                 // largest value, "11111111", still fits in an int.
-                string xxx = string.Format("{0:D8}", Int32.Parse(Convert.ToString(n, 2)));
-                primer = primer + xxx;
+                string bits = string.Format("{0:D8}", Int32.Parse(Convert.ToString(valor, 2)));
+                binario = binario + bits;
             }
-            return primer;
+            return binario;
         }
         /// <summary>
         /// Forces a text field to exactly longitud characters. Longer text is cut on the right, and
@@ -383,8 +382,8 @@ namespace Traductor
 
                     campo = campo.Substring(0, punto) + ceros;
                 }
-                // After the rebuild above no point should remain, so this Replace has no effect on
-                // the shown paths.
+                // Only a second point, which the rebuild above can carry into the cents, is left
+                // for this Replace to remove.
                 campo = campo.Replace(".", "");
 
             }
@@ -443,11 +442,11 @@ namespace Traductor
                 Console.Out.WriteLine("Primary Bitmap: " + bitmap);
                 bitmap = hex2binary2(bitmap); //convierte el Hexadecimal a Binario
                 Console.Out.WriteLine("Primary extended Bitmap: " + bitmap);
-                for (int a = 1; a <= 64; a++) //elementos mensajes
+                for (int campo = 1; campo <= 64; campo++) //elementos mensajes
                 {
                     if (bitmap.Substring(0, 1).Equals("1")) //campo es si marca 1
                     {
-                        switch (a)
+                        switch (campo)
                         {
                             case 1:
                                 respuesta += "000000000000009C";
@@ -775,11 +774,11 @@ namespace Traductor
                 Console.Out.WriteLine("Primary Bitmap: " + bitmap);
                 bitmap = hex2binary2(bitmap); //convierte el Hexadecimal a Binario
                 Console.Out.WriteLine("Primary extended Bitmap: " + bitmap);
-                for (int a = 1; a <= 64; a++) //elementos mensajes
+                for (int campo = 1; campo <= 64; campo++) //elementos mensajes
                 {
                     if (bitmap.Substring(0, 1).Equals("1"))
                     {
-                        switch (a)
+                        switch (campo)
                         {
                             case 1:
                                 respuesta += "000000000000009C";
