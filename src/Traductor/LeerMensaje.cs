@@ -206,16 +206,16 @@ namespace Traductor
             if (segundo.Length == 1)
                 segundo = "0" + segundo;
 
-            string milisegundo = System.DateTime.Now.ToLongTimeString();
-            milisegundo = milisegundo.ToUpper();
+            string tiempo = System.DateTime.Now.ToLongTimeString();
+            tiempo = tiempo.ToUpper();
             // The AM or PM suffix is read from the system long time string, so it depends on the
             // current culture showing a "P" in afternoon times.
-            if (milisegundo.IndexOf("P") != -1)
-                milisegundo = hora + ":" + minuto + ":" + segundo + " PM";
+            if (tiempo.IndexOf("P") != -1)
+                tiempo = hora + ":" + minuto + ":" + segundo + " PM";
             else
-                milisegundo = hora + ":" + minuto + ":" + segundo + " AM";
+                tiempo = hora + ":" + minuto + ":" + segundo + " AM";
 
-            return milisegundo;
+            return tiempo;
         }
         private string CalcularTiempoSMS()
         {
@@ -232,9 +232,9 @@ namespace Traductor
 
             // Only hours and minutes are returned, for example "03:07"; the seconds value is
             // worked out but not used.
-            string milisegundo = hora + ":" + minuto;           
+            string tiempo = hora + ":" + minuto;           
                 
-            return milisegundo;
+            return tiempo;
         }
 
 
@@ -245,14 +245,14 @@ namespace Traductor
         /// </summary>
         public string calcularHora()
         {
-         string hoy;
+         string hora;
          int horaspan;
-         hoy = System.DateTime.Now.Hour.ToString();
-         if (hoy.Length == 1)
-                    hoy = "0" + hoy;
+         hora = System.DateTime.Now.Hour.ToString();
+         if (hora.Length == 1)
+                    hora = "0" + hora;
          else
          {
-             switch (hoy)
+             switch (hora)
              {
                  case "13": horaspan = 0;break;
                  case "14": horaspan = 1; break;
@@ -269,20 +269,20 @@ namespace Traductor
              }
              switch (horaspan)
              {
-                 case 0: hoy = "01"; break;
-                 case 1: hoy = "02"; break;
-                 case 2: hoy = "03"; break;
-                 case 3: hoy = "04"; break;
-                 case 4: hoy = "05"; break;
-                 case 5: hoy = "06"; break;
-                 case 6: hoy = "07"; break;
-                 case 7: hoy = "08"; break;
-                 case 8: hoy = "09"; break;
-                 case 9: hoy = "10"; break;
-                 case 10: hoy = "11"; break;
+                 case 0: hora = "01"; break;
+                 case 1: hora = "02"; break;
+                 case 2: hora = "03"; break;
+                 case 3: hora = "04"; break;
+                 case 4: hora = "05"; break;
+                 case 5: hora = "06"; break;
+                 case 6: hora = "07"; break;
+                 case 7: hora = "08"; break;
+                 case 8: hora = "09"; break;
+                 case 9: hora = "10"; break;
+                 case 10: hora = "11"; break;
              }
          }
-            return hoy;
+            return hora;
         }
 
         /// <summary>
@@ -458,14 +458,14 @@ namespace Traductor
         public EntToken VerificaSPEIOUT()
         {
             Privemex privemex = new Privemex();
-            EntToken E = new EntToken();
+            EntToken token = new EntToken();
             try
             {
-                E = privemex.VerificaSPEIOUT(E);
+                token = privemex.VerificaSPEIOUT(token);
                 // "0" means no paid order was found.
-                if (E.TrackingKey != "0")
+                if (token.TrackingKey != "0")
                 {
-                    LogAplicacion("TrackingKey verifica SPEI-OUT:" + E.TrackingKey);
+                    LogAplicacion("TrackingKey verifica SPEI-OUT:" + token.TrackingKey);
                 }
             }
             catch (Exception e)
@@ -477,9 +477,9 @@ namespace Traductor
                 Log.WriteLine("VerificaSPEIOUT:" + System.DateTime.Now.Date.ToShortDateString() + " " + System.DateTime.Now.TimeOfDay.ToString() + " " + e.ToString());
                 Log.WriteLine("+++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++++");
                 Log.Close();
-                return E;
+                return token;
             }
-            return E;
+            return token;
         }
         /// <summary>
         /// Builds an outgoing 0200 from the token and logs it only when building succeeds; on
