@@ -35,7 +35,7 @@ namespace Traductor
 			{
 				folio = Lector.GetOracleValue(0).ToString();
 			}
-			entidad.IDSolicitud = folio.ToString();
+			entidad.IDSolicitud = folio;
 			Lector.Dispose();
 			Comando.Dispose();
 			Conexion.Close();
@@ -165,7 +165,7 @@ namespace Traductor
 				Comando.Connection = Conexion;
 				Comando.CommandType = System.Data.CommandType.Text;
 				Comando.Parameters.AddWithValue("cve_rastreo", Valor(entidad.TrackingKey));
-				int A = Comando.ExecuteNonQuery();
+				Comando.ExecuteNonQuery();
 			}
 			
 			Lector.Dispose();
@@ -364,7 +364,7 @@ namespace Traductor
 			{
 				folio = Lector.GetOracleValue(0).ToString();
 			}
-			entidad.IDSolicitud = folio.ToString();
+			entidad.IDSolicitud = folio;
 			Lector.Dispose();
 			Comando.Dispose();
 			Conexion.Close();
@@ -376,14 +376,11 @@ namespace Traductor
 		{
 			string DBPrivemex = System.Configuration.ConfigurationSettings.AppSettings["DBPrivemex"].ToString();
 			OracleConnection Conexion = new OracleConnection(DBPrivemex);
-			string Fecha;
 			string Qry;
 			OracleCommand Comando;
 			OracleDataReader Lector;
 			try
 			{
-				//Calcular fechas
-				Fecha = CalcularFecha();
 				Conexion.Open();
 				//Sacar el monto original
 				Qry = "select a.* ";
@@ -555,7 +552,7 @@ namespace Traductor
 					Comando.Connection = Conexion;
 					Comando.CommandType = System.Data.CommandType.Text;
 					Comando.Parameters.AddWithValue("cve_rastreo", Valor(entidad.TrackingKey));
-					int A = Comando.ExecuteNonQuery();
+					Comando.ExecuteNonQuery();
 				}
 				if(entidad.TrackingKey != null)
 				{
@@ -566,7 +563,7 @@ namespace Traductor
 					Comando.Connection = Conexion;
 					Comando.CommandType = System.Data.CommandType.Text;
 					Comando.Parameters.AddWithValue("cve_rastreo", Valor(entidad.TrackingKey));
-					int A = Comando.ExecuteNonQuery();
+					Comando.ExecuteNonQuery();
 				}
 				else
 				{
@@ -607,13 +604,10 @@ namespace Traductor
 		{
 			string DBPrivemex = System.Configuration.ConfigurationSettings.AppSettings["DBPrivemex"].ToString();
 			OracleConnection Conexion = new OracleConnection(DBPrivemex);
-			string Fecha;
 			string Qry;
 			OracleCommand Comando;
 			try
 			{
-				//Calcular fechas
-				Fecha = CalcularFecha();
 				Conexion.Open();
 				
 				Qry = "update tra_recepcion set ";
