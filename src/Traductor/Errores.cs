@@ -36,7 +36,7 @@ namespace Traductor
                 file.Close();
             }
         }
-        private void Aplicacion_Resize(object sender, EventArgs e) {
+        private void Errores_Resize(object sender, EventArgs e) {
             // Minimizing hides the window entirely, so it leaves the taskbar.
             if (FormWindowState.Minimized == this.WindowState) this.Hide();
         }
@@ -99,7 +99,7 @@ namespace Traductor
             this.Name = "Errores";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "Log de Eventos";
-            this.Resize += new System.EventHandler(this.Aplicacion_Resize);
+            this.Resize += new System.EventHandler(this.Errores_Resize);
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox2)).EndInit();
             this.ResumeLayout(false);
         }
