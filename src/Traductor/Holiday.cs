@@ -66,7 +66,7 @@ namespace Traductor
 		TimeSpan fHoraFinal=new TimeSpan(17,1,0); //17:01:00
 		TimeSpan tiempo=new TimeSpan(0,0,0); //00:00:00
 		//Retorna el tiempo en el instante dado en formato horas minutos segundos
-		tiempo =TimeSpan.Parse(System.DateTime.Now.TimeOfDay.ToString());
+		tiempo =System.DateTime.Now.TimeOfDay;
 		
 		// Si el tiempo en el instante dado es mayor o igual a 6:00:00 y en el mismo intante 
 		//es menor o igual a las 17:01:00 retornamos true de lo contrario false

@@ -8,8 +8,7 @@ namespace Traductor
     {
         #region Mensaje 0200 SINARA
         /// <summary>
-        /// All values start null until assigned; none of these fields is read by the message
-        /// builder shown.
+        /// All values start null until assigned.
         /// </summary>
         private string tipo;
         private string monto;

@@ -34,9 +34,9 @@ namespace Traductor2 {
         public bool ValidaHora() {
             TimeSpan inicio = new TimeSpan(6, 0, 0);
             TimeSpan fin = new TimeSpan(17, 1, 0);
-            TimeSpan diaActual = new TimeSpan();
-            diaActual = TimeSpan.Parse(DateTime.Now.TimeOfDay.ToString());
-            if (diaActual >= inicio && diaActual <= fin) {
+            TimeSpan horaActual = new TimeSpan();
+            horaActual = DateTime.Now.TimeOfDay;
+            if (horaActual >= inicio && horaActual <= fin) {
                 return true;
             } else {
                 return false;
